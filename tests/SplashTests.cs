@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+using Mono.Data.Sqlite;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class SplashTests : IDisposable
+{
+    readonly string dataFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+    readonly StringWriter output = new StringWriter();
+    readonly TextWriter console = Console.Out;
+
+    public SplashTests()
+    {
+        Application.persistentDataPath = dataFolder;
+        Console.SetOut(output);
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        AssetBundle.UnloadAllAssetBundles(false);
+        if (GameObject.Find("ImageTarget"))
+            UnityEngine.Object.Destroy(GameObject.Find("ImageTarget"));
+        File.Delete(Application.streamingAssetsPath + "/testbundle");
+        Directory.Delete(dataFolder, true);
+    }
+
+    string Database { get { return dataFolder + "/synorixar001.db"; } }
+
+    void Sql(string commandText, params object[] values)
+    {
+        using (SqliteConnection connection = new SqliteConnection("Data Source=" + Database))
+        using (SqliteCommand command = new SqliteCommand(commandText, connection))
+        {
+            connection.Open();
+            for (int i = 0; i < values.Length; i++)
+                command.Parameters.AddWithValue("@" + i, values[i]);
+            command.ExecuteNonQuery();
+        }
+    }
+
+    long Count(string table)
+    {
+        using (SqliteConnection connection = new SqliteConnection("Data Source=" + Database))
+        using (SqliteCommand command = new SqliteCommand("SELECT count(*) FROM " + table, connection))
+        {
+            connection.Open();
+            return (long)command.ExecuteScalar();
+        }
+    }
+
+    splash Run(bool loginRequired)
+    {
+        splash script = Program.BuildScene(loginRequired);
+        Program.Send(script, "Start");
+        Program.Send(script, "Update");
+        return script;
+    }
+
+    static string ErrorText { get { return GameObject.Find("errorText").GetComponent<Text>().text; } }
+
+    void SaveToken()
+    {
+        File.Copy(Application.streamingAssetsPath + "/synorixar001.db", Database);
+        Sql("INSERT INTO Users(Token, value) VALUES('token', @0)", "saved-token");
+    }
+
+    [Fact]
+    public void StartWithLoginAndNoTokenCopiesTheDatabaseAndLoadsLogin()
+    {
+        Run(true);
+
+        Assert.Contains("LoadScene: Login", output.ToString());
+        Assert.Equal(0, Count("Users"));
+        Assert.Equal(0, Count("armodels"));
+    }
+
+    [Fact]
+    public void SignoutEmptiesUsersAndLoadsLogin()
+    {
+        SaveToken();
+
+        Program.BuildScene(true).OnSignoutClick();
+
+        Assert.Equal(0, Count("Users"));
+        Assert.Contains("LoadScene: Login", output.ToString());
+    }
+}
