@@ -185,7 +185,7 @@ public class splash : MonoBehaviour {
                 form.AddField ("token", token);
                 string hw_id = GettingIMEINbr ();
                 form.AddField ("hw_id", hw_id);
-                UnityEngine.WWW www = new UnityEngine.WWW ("http://203.0.113.10:8014/check/", form);
+                UnityEngine.WWW www = new UnityEngine.WWW ((string)getSettings (Application.streamingAssetsPath + "/settings.xml")["check_url"], form);
                 myresponse = post_data (www);
         StartCoroutine (myresponse);
 

@@ -82,6 +82,46 @@ public class SplashTests : IDisposable
     }
 
     [Fact]
+    public void StartWithASavedTokenAndNoServerShowsCannotConnect()
+    {
+        SaveToken();
+
+        splash script = Run(true);
+
+        Assert.True(script.OfflinePanel.gameObject.activeSelf);
+        Assert.False(script.ErrorPanel.gameObject.activeSelf);
+        Assert.Equal("Cannot connect to destination host.\nPlease check your connection \nand restart the application", ErrorText);
+        Assert.DoesNotContain("LoadScene", output.ToString());
+    }
+
+    [Fact]
+    public void StartWithASavedTokenPostsItAndShowsTheRefusal()
+    {
+        SaveToken();
+        string posted = null;
+        using (HttpListener listener = new HttpListener())
+        {
+            listener.Prefixes.Add("http://127.0.0.1:8014/check/");
+            listener.Start();
+            Task answer = Task.Run(() =>
+            {
+                HttpListenerContext context = listener.GetContext();
+                posted = new StreamReader(context.Request.InputStream).ReadToEnd();
+                context.Response.StatusCode = 403;
+                context.Response.Close();
+            });
+
+            splash script = Run(true);
+            answer.Wait();
+
+            Assert.Equal("token=saved-token&hw_id=" + SystemInfo.deviceUniqueIdentifier, posted);
+            Assert.True(script.ErrorPanel.gameObject.activeSelf);
+            Assert.Equal("Your subscription has expired!\nPlease contact admin ", ErrorText);
+            Assert.DoesNotContain("LoadScene", output.ToString());
+        }
+    }
+
+    [Fact]
     public void SignoutEmptiesUsersAndLoadsLogin()
     {
         SaveToken();
