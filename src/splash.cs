@@ -276,7 +276,7 @@ public class splash : MonoBehaviour {
 
    		if (today.Year <= year) {
             Debug.Log ("pass1");
-            if (monthDateTime < month) {
+            if (monthDateTime < month || today.Year < year) {
                 Debug.Log ("you pass");
                 SceneManager.LoadScene ("SelectionColleges");
                 return;
@@ -284,12 +284,11 @@ public class splash : MonoBehaviour {
                 if (daypresent <= day) {
                     SceneManager.LoadScene ("SelectionColleges");
                     return;
-                } else {
-                    erred = true;
-                    message = "Your Subscription has Expired";
                 }
             }
         }
+        erred = true;
+        message = "Your Subscription has Expired";
    	}
 
 	void Update () {

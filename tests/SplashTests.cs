@@ -122,6 +122,16 @@ public class SplashTests : IDisposable
     }
 
     [Fact]
+    public void StartWithoutLoginPastTheEndDateShowsExpired()
+    {
+        splash script = Run(false);
+
+        Assert.Equal("Your Subscription has Expired", ErrorText);
+        Assert.True(script.ErrorPanel.gameObject.activeSelf);
+        Assert.DoesNotContain("LoadScene", output.ToString());
+    }
+
+    [Fact]
     public void SignoutEmptiesUsersAndLoadsLogin()
     {
         SaveToken();
