@@ -385,8 +385,8 @@ public class splash : MonoBehaviour {
             	Modelinfo.ModelName = reader1.GetString(0);
             	Modelinfo.modelParameter = JSON.Parse(reader1.GetString(1));
 
-            	Modelinfo.GUIFields = Modelinfo.modelParameter["GUIFields"];
-            	Modelinfo.ModelField = Modelinfo.modelParameter["ModelField"];
+            	Modelinfo.GUIFields = Modelinfo.modelParameter["GUI_Fields"];
+            	Modelinfo.ModelField = Modelinfo.modelParameter["Model_Field"];
             break;
         }
 	    reader1.Close();

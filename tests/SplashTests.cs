@@ -141,4 +141,64 @@ public class SplashTests : IDisposable
         Assert.Equal(0, Count("Users"));
         Assert.Contains("LoadScene: Login", output.ToString());
     }
+
+    const string ModelData = @"{""Bundle_Name"": ""testbundle"",
+        ""Model_Field"": [{""Model_Name"": ""Heart"", ""Location"": [""1"", ""2"", ""3""], ""Rotation"": [""0"", ""90"", ""0""], ""Scale"": ""SCALE""}],
+        ""GUI_Fields"": [{}, {""animation"": [{""Model_Name"": ""Heart"", ""Animation"": ""Beat"", ""Audio"": ""Pulse""}]}]}";
+
+    static SimpleJSON.JSONNode Model(string scale)
+    {
+        return SimpleJSON.JSON.Parse(ModelData.Replace("SCALE", scale));
+    }
+
+    void LoadModel(string scale)
+    {
+        if (!GameObject.Find("ImageTarget"))
+            new GameObject("ImageTarget");
+        File.WriteAllLines(Application.streamingAssetsPath + "/testbundle", new[] { "GameObject Heart", "AnimationClip Beat", "AudioClip Pulse" });
+        Program.BuildScene(false).StartCoroutine(splash.LoadInitialModels("testbundle", Model(scale)));
+    }
+
+    [Fact]
+    public void GetArModelInfoReadsTheRowAndItsFields()
+    {
+        File.Copy(Application.streamingAssetsPath + "/synorixar001.db", Database);
+        Sql("INSERT INTO armodels(modelName, modelData) VALUES(@0, @1)", "Heart", ModelData);
+
+        splash.ArModelClass info = splash.GetArModelInfo("Heart");
+
+        Assert.Equal("Heart", info.ModelName);
+        Assert.Equal("Beat", (string)info.GUIFields[1]["animation"][0]["Animation"]);
+        Assert.Equal("SCALE", (string)info.ModelField[0]["Scale"]);
+    }
+
+    [Fact]
+    public void LoadInitialModelsPlacesTheModelUnderImageTargetAndRescalesItWhenThere()
+    {
+        LoadModel("2");
+        GameObject model = GameObject.Find("Heart");
+
+        Assert.Same(GameObject.Find("ImageTarget").transform, model.transform.parent);
+        Assert.Equal(3f, model.transform.localPosition.z);
+        Assert.Equal(90f, model.transform.localEulerAngles.y);
+        Assert.Equal(2f, model.transform.localScale.x);
+        Assert.Equal("Pulse", model.GetComponent<AudioSource>().clip.name);
+
+        LoadModel("0.5");
+
+        Assert.Same(model, GameObject.Find("Heart"));
+        Assert.Equal(0.5f, model.transform.localScale.x);
+        Assert.Equal(2, model.GetComponents<AudioSource>().Length);
+    }
+
+    [Fact]
+    public void UnLoadModelTakesTheModelOutOfTheScene()
+    {
+        LoadModel("1");
+
+        splash.UnLoadModel("testbundle", Model("1"));
+
+        Assert.Null(GameObject.Find("Heart"));
+        Assert.True(AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/testbundle"));
+    }
 }
