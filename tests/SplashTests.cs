@@ -95,7 +95,7 @@ public class SplashTests : IDisposable
     }
 
     [Fact]
-    public void StartWithASavedTokenPostsItAndShowsTheRefusal()
+    public async Task StartWithASavedTokenPostsItAndShowsTheRefusal()
     {
         SaveToken();
         string posted = null;
@@ -112,7 +112,7 @@ public class SplashTests : IDisposable
             });
 
             splash script = Run(true);
-            answer.Wait();
+            await answer;
 
             Assert.Equal("token=saved-token&hw_id=" + SystemInfo.deviceUniqueIdentifier, posted);
             Assert.True(script.ErrorPanel.gameObject.activeSelf);
