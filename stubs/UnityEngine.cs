@@ -259,8 +259,9 @@ namespace UnityEngine
                 {
                     request.Method = "POST";
                     request.ContentType = "application/x-www-form-urlencoded";
+                    byte[] data = form.data;
                     using (Stream body = request.GetRequestStream())
-                        body.Write(form.data, 0, form.data.Length);
+                        body.Write(data, 0, data.Length);
                 }
                 response = (HttpWebResponse)request.GetResponse();
             }
