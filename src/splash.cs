@@ -457,6 +457,7 @@ public class splash : MonoBehaviour {
                             initialAudio.playOnAwake = false;
                             }
 
+              		}
                   		for (int j = 0;j<fieldInfos[i]["animation"].Count;j++) {
                             if(fieldInfos[i]["animation"][j]["Animation"].ToString() !="" ) {
                                 Debug.Log("anim clip " + fieldInfos[i]["animation"][j]["Animation"]);
@@ -469,7 +470,6 @@ public class splash : MonoBehaviour {
 	                                }
                             	}
                             }     	
-                    	}
                 	}
                 for (int i = 1; i < fieldInfos.Count; i++) {                    
 	                    for (int j = 0; j< fieldInfos[i]["animation"].Count;j++) {                                                        
@@ -539,6 +539,7 @@ public class splash : MonoBehaviour {
                             initialAudio.playOnAwake = false;
                             }
 
+              		}
                   		for (int j = 0;j<fieldInfos[i]["animation"].Count;j++) {
                             if(fieldInfos[i]["animation"][j]["Animation"].ToString() !="" ) {
                                 Debug.Log("anim clip " + fieldInfos[i]["animation"][j]["Animation"]);
@@ -551,7 +552,6 @@ public class splash : MonoBehaviour {
 	                                }
                             	}
                             }     	
-                    	}
                 	}
                 for (int i = 1; i < fieldInfos.Count; i++) {                    
 	                    for (int j = 0; j< fieldInfos[i]["animation"].Count;j++) {                                                        

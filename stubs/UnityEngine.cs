@@ -141,6 +141,7 @@ namespace UnityEngine
         public bool playAutomatically = true;
         internal readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
         public void AddClip(AnimationClip clip, string newName) { clips[newName] = clip; }
+        public AnimationClip GetClip(string name) { AnimationClip clip; clips.TryGetValue(name, out clip); return clip; }
     }
 
     public class AudioSource : Behaviour

@@ -144,7 +144,7 @@ public class SplashTests : IDisposable
 
     const string ModelData = @"{""Bundle_Name"": ""testbundle"",
         ""Model_Field"": [{""Model_Name"": ""Heart"", ""Location"": [""1"", ""2"", ""3""], ""Rotation"": [""0"", ""90"", ""0""], ""Scale"": ""SCALE""}],
-        ""GUI_Fields"": [{}, {""animation"": [{""Model_Name"": ""Heart"", ""Animation"": ""Beat"", ""Audio"": ""Pulse""}]}]}";
+        ""GUI_Fields"": [{}, {""animation"": [{""Model_Name"": ""Heart"", ""Animation"": ""Beat"", ""Audio"": ""Pulse""}]}, {""animation"": [{""Model_Name"": ""Heart"", ""Animation"": ""Wave""}]}]}";
 
     static SimpleJSON.JSONNode Model(string scale)
     {
@@ -155,7 +155,7 @@ public class SplashTests : IDisposable
     {
         if (!GameObject.Find("ImageTarget"))
             new GameObject("ImageTarget");
-        File.WriteAllLines(Application.streamingAssetsPath + "/testbundle", new[] { "GameObject Heart", "AnimationClip Beat", "AudioClip Pulse" });
+        File.WriteAllLines(Application.streamingAssetsPath + "/testbundle", new[] { "GameObject Heart", "AnimationClip Beat", "AnimationClip Wave", "AudioClip Pulse" });
         Program.BuildScene(false).StartCoroutine(splash.LoadInitialModels("testbundle", Model(scale)));
     }
 
@@ -183,6 +183,8 @@ public class SplashTests : IDisposable
         Assert.Equal(90f, model.transform.localEulerAngles.y);
         Assert.Equal(2f, model.transform.localScale.x);
         Assert.Equal("Pulse", model.GetComponent<AudioSource>().clip.name);
+        Assert.Equal("Beat", model.GetComponent<Animation>().GetClip("Beat").name);
+        Assert.Equal("Wave", model.GetComponent<Animation>().GetClip("Wave").name);
 
         LoadModel("0.5");
 
