@@ -132,7 +132,8 @@ public class splash : MonoBehaviour {
 		        dbcon.Open();
 		        dbcmd = dbcon.CreateCommand ();
 		        dbcmd.CommandText = string.Format ("DELETE FROM Users");
-		        dbcmd.ExecuteReader ();
+		        dbcmd.ExecuteReader ().Close ();
+		        dbcon.Close ();
 				SceneManager.LoadScene("Login");
 		    }
 	    	catch(Exception e) 
@@ -320,11 +321,14 @@ public class splash : MonoBehaviour {
         comtext = "CREATE TABLE if not exists Users(PersonID int,LastName varchar(255),FirstName varchar(255),Token varchar(255),value varchar(255),City varchar(255))";
         dbcmd.CommandText = comtext.ToString();
         reader = dbcmd.ExecuteReader ();
+        reader.Close ();
 
 		dbcmd = dbcon.CreateCommand ();
 		comtext = "create table if not exists armodels(id integer not null primary key autoincrement unique, modelName text, modelData text, lastUpdated text, modelModifiedLocal text, modelModifiedServer text, allowed integer, locale string, category text, bundleLink text)";
 		dbcmd.CommandText = comtext.ToString();
         reader = dbcmd.ExecuteReader ();
+        reader.Close ();
+        dbcon.Close ();
 	}
 
 
@@ -390,6 +394,7 @@ public class splash : MonoBehaviour {
             break;
         }
 	    reader1.Close();
+	    dbcon.Close();
 
 	    return Modelinfo;
     }
