@@ -18,7 +18,7 @@ public class splash : MonoBehaviour {
 	public Transform OfflinePanel;
 	public IEnumerator getresponse;
 	string filepath;
-	string p = "synorixar001.db";
+	string databaseName = "synorixar001.db";
 	string connection;
 	string message = " ";
 	static IDbConnection dbcon;
@@ -122,7 +122,7 @@ public class splash : MonoBehaviour {
     
 	public void OnSignoutClick()
 	{
-        filepath = Application.persistentDataPath+"/"+p;
+        filepath = Application.persistentDataPath+"/"+databaseName;
         connection = "URI=file:"+filepath;
         Debug.Log("Signing out!");
 		try
@@ -230,21 +230,21 @@ public class splash : MonoBehaviour {
         FadeOut(copyrights);
         yield return new WaitForSeconds(1.5f);
 
-   		filepath = Application.persistentDataPath+"/"+p;
+   		filepath = Application.persistentDataPath+"/"+databaseName;
         connection = "URI=file:"+filepath;
         if(!File.Exists(filepath))
         {
 
             if(Application.platform == RuntimePlatform.Android)
             {
-                UnityEngine.WWW reader = new UnityEngine.WWW("jar:file://" + Application.dataPath + "!/assets/"+p);
+                UnityEngine.WWW reader = new UnityEngine.WWW("jar:file://" + Application.dataPath + "!/assets/"+databaseName);
                 while (!reader.isDone);
                 File.WriteAllBytes(filepath, reader.bytes);   
             }
             else
             {
-                byte[] bytes = File.ReadAllBytes(Application.streamingAssetsPath + "/"+p);
-                File.WriteAllBytes(Application.persistentDataPath + "/"+p, bytes);
+                byte[] bytes = File.ReadAllBytes(Application.streamingAssetsPath + "/"+databaseName);
+                File.WriteAllBytes(Application.persistentDataPath + "/"+databaseName, bytes);
             }
         }
 
