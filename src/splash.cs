@@ -192,14 +192,14 @@ public class splash : MonoBehaviour {
 
   }
 
- void FadeIn(Image X, float duration = 2.0f, float alpha_val = 1)
+ void FadeIn(Image image, float duration = 2.0f, float alpha_val = 1)
  {
- 	X.CrossFadeAlpha(alpha_val, duration, false);
+ 	image.CrossFadeAlpha(alpha_val, duration, false);
  }
 
- void FadeOut(Image X, float duration = 2.0f, float alpha_val = 0)
+ void FadeOut(Image image, float duration = 2.0f, float alpha_val = 0)
  {
- 	X.CrossFadeAlpha(alpha_val, duration, false);
+ 	image.CrossFadeAlpha(alpha_val, duration, false);
  }
 
 
@@ -237,9 +237,9 @@ public class splash : MonoBehaviour {
 
             if(Application.platform == RuntimePlatform.Android)
             {
-                UnityEngine.WWW reader = new UnityEngine.WWW("jar:file://" + Application.dataPath + "!/assets/"+databaseName);
-                while (!reader.isDone);
-                File.WriteAllBytes(filepath, reader.bytes);   
+                UnityEngine.WWW www = new UnityEngine.WWW("jar:file://" + Application.dataPath + "!/assets/"+databaseName);
+                while (!www.isDone);
+                File.WriteAllBytes(filepath, www.bytes);   
             }
             else
             {
