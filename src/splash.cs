@@ -372,28 +372,27 @@ public class splash : MonoBehaviour {
     public static ArModelClass GetArModelInfo(string ModelName)
 	{
         string filepath = Application.persistentDataPath+"/"+"synorixar001.db";
-        string connection = "URI=file:"+filepath;
    		dbcon = new SqliteConnection ();
         dbcon.ConnectionString = "Data Source = " + filepath + ";";
         dbcon.Open();                
-        IDbCommand dbcmd1 = dbcon.CreateCommand ();
-        dbcmd1.CommandText = "SELECT modelName, modelData FROM armodels WHERE modelName = @modelName;";
-        IDbDataParameter modelNameParam = dbcmd1.CreateParameter ();
+        IDbCommand dbcmd = dbcon.CreateCommand ();
+        dbcmd.CommandText = "SELECT modelName, modelData FROM armodels WHERE modelName = @modelName;";
+        IDbDataParameter modelNameParam = dbcmd.CreateParameter ();
         modelNameParam.ParameterName = "@modelName";
         modelNameParam.Value = ModelName.ToString();
-        dbcmd1.Parameters.Add (modelNameParam);
-        IDataReader reader1 = dbcmd1.ExecuteReader ();
+        dbcmd.Parameters.Add (modelNameParam);
+        IDataReader reader = dbcmd.ExecuteReader ();
         ArModelClass Modelinfo = new ArModelClass();
-        while (reader1.Read())
+        while (reader.Read())
         {
-            	Modelinfo.ModelName = reader1.GetString(0);
-            	Modelinfo.modelParameter = JSON.Parse(reader1.GetString(1));
+            	Modelinfo.ModelName = reader.GetString(0);
+            	Modelinfo.modelParameter = JSON.Parse(reader.GetString(1));
 
             	Modelinfo.GUIFields = Modelinfo.modelParameter["GUI_Fields"];
             	Modelinfo.ModelField = Modelinfo.modelParameter["Model_Field"];
             break;
         }
-	    reader1.Close();
+	    reader.Close();
 	    dbcon.Close();
 
 	    return Modelinfo;
