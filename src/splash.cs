@@ -465,11 +465,11 @@ public class splash : MonoBehaviour {
                   		for (int j = 0;j<fieldInfos[i]["animation"].Count;j++) {
                             if(fieldInfos[i]["animation"][j]["Animation"].ToString() !="" ) {
                                 Debug.Log("anim clip " + fieldInfos[i]["animation"][j]["Animation"]);
-	                            AnimationClip temp = (AnimationClip) bundle.LoadAsset(fieldInfos[i]["animation"][j]["Animation"]);
+	                            AnimationClip animationClip = (AnimationClip) bundle.LoadAsset(fieldInfos[i]["animation"][j]["Animation"]);
 	                                clone.GetComponent<Animation>().playAutomatically = false;
-	                                if (System.Convert.ToBoolean(temp))
+	                                if (animationClip)
 	                                {
-	                                    clone.GetComponent<Animation>().AddClip(temp, fieldInfos[i]["animation"][j]["Animation"]);
+	                                    clone.GetComponent<Animation>().AddClip(animationClip, fieldInfos[i]["animation"][j]["Animation"]);
 	                                    clone.GetComponent<Animation>().playAutomatically = false;
 	                                }
                             	}
@@ -487,8 +487,8 @@ public class splash : MonoBehaviour {
 					for (int i = 1; i < fieldInfos.Count; i++) {
                         for (int j = 0; j < fieldInfos[i]["animation"].Count;j++) {
                             if(fieldInfos[i]["animation"][j]["Audio"].ToString() != "") {
-                            	AudioClip temp = (AudioClip) bundle.LoadAsset(fieldInfos[i]["animation"][j]["Audio"]);
-                            	audios [i - 1].clip = temp;
+                            	AudioClip audioClip = (AudioClip) bundle.LoadAsset(fieldInfos[i]["animation"][j]["Audio"]);
+                            	audios [i - 1].clip = audioClip;
                             }
                         }
                     }
@@ -547,11 +547,11 @@ public class splash : MonoBehaviour {
                   		for (int j = 0;j<fieldInfos[i]["animation"].Count;j++) {
                             if(fieldInfos[i]["animation"][j]["Animation"].ToString() !="" ) {
                                 Debug.Log("anim clip " + fieldInfos[i]["animation"][j]["Animation"]);
-	                            AnimationClip temp = (AnimationClip) bundle.LoadAsset(fieldInfos[i]["animation"][j]["Animation"]);
+	                            AnimationClip animationClip = (AnimationClip) bundle.LoadAsset(fieldInfos[i]["animation"][j]["Animation"]);
 	                                clone.GetComponent<Animation>().playAutomatically = false;
-	                                if (System.Convert.ToBoolean(temp))
+	                                if (animationClip)
 	                                {
-	                                    clone.GetComponent<Animation>().AddClip(temp, fieldInfos[i]["animation"][j]["Animation"]);
+	                                    clone.GetComponent<Animation>().AddClip(animationClip, fieldInfos[i]["animation"][j]["Animation"]);
 	                                    clone.GetComponent<Animation>().playAutomatically = false;
 	                                }
                             	}
@@ -569,8 +569,8 @@ public class splash : MonoBehaviour {
 					for (int i = 1; i < fieldInfos.Count; i++) {
                         for (int j = 0; j < fieldInfos[i]["animation"].Count;j++) {
                             if(fieldInfos[i]["animation"][j]["Audio"].ToString() != "") {
-                            	AudioClip temp = (AudioClip) bundle.LoadAsset(fieldInfos[i]["animation"][j]["Audio"]);
-                            	audios [i - 1].clip = temp;
+                            	AudioClip audioClip = (AudioClip) bundle.LoadAsset(fieldInfos[i]["animation"][j]["Audio"]);
+                            	audios [i - 1].clip = audioClip;
                             }
                         }
                     }
