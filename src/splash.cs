@@ -131,7 +131,7 @@ public class splash : MonoBehaviour {
 		        dbcon.ConnectionString = "Data Source = " + filepath + ";";
 		        dbcon.Open();
 		        dbcmd = dbcon.CreateCommand ();
-		        dbcmd.CommandText = string.Format ("DELETE FROM Users");
+		        dbcmd.CommandText = "DELETE FROM Users";
 		        dbcmd.ExecuteReader ().Close ();
 		        dbcon.Close ();
 				SceneManager.LoadScene("Login");
@@ -319,13 +319,13 @@ public class splash : MonoBehaviour {
         dbcon.Open();
         dbcmd = dbcon.CreateCommand ();
         comtext = "CREATE TABLE if not exists Users(PersonID int,LastName varchar(255),FirstName varchar(255),Token varchar(255),value varchar(255),City varchar(255))";
-        dbcmd.CommandText = comtext.ToString();
+        dbcmd.CommandText = comtext;
         reader = dbcmd.ExecuteReader ();
         reader.Close ();
 
 		dbcmd = dbcon.CreateCommand ();
 		comtext = "create table if not exists armodels(id integer not null primary key autoincrement unique, modelName text, modelData text, lastUpdated text, modelModifiedLocal text, modelModifiedServer text, allowed integer, locale string, category text, bundleLink text)";
-		dbcmd.CommandText = comtext.ToString();
+		dbcmd.CommandText = comtext;
         reader = dbcmd.ExecuteReader ();
         reader.Close ();
         dbcon.Close ();
